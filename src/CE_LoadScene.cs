@@ -1,0 +1,11 @@
+using UnityEngine.SceneManagement;
+
+public class CE_LoadScene : UnityEngine.MonoBehaviour
+{
+
+    public void SceneLoad()
+    {
+        CE_Fade.fade.fadeOutStarter(0);
+    }
+
+}
