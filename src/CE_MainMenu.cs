@@ -20,6 +20,8 @@ public class CE_MainMenu : MonoBehaviour
 
     public void loadGame()
     {
+        GetComponent<CE_MainMenuLoadGame>().gen();
+        GetComponent<CE_MainMenuLoadGame>().loadGameWindow.SetActive(true);
     }
 
     public void exit()
