@@ -495,13 +495,17 @@ public class ChoiceEngineCore : MonoBehaviour
                     int character_id = j.character_id;
                     int character_index = findCharacterIndexById(character_id);
                     info character = CE_Database.core.characters[character_index];
-                    // Raising affection is all or nothing. With a max of 100 and a current value
-                    // of 95, adding 10 leaves it at 95 instead of clamping.
+                    // Raising clamps at max_affection. With a max of 100 and a current value of 95,
+                    // adding 10 gives 100.
                     if (j.increase_affection)
                     {
                         if (character.max_affection >= character.current_affection + affection)
                         {
                             CE_Database.core.characters[character_index].current_affection += affection;
+                        }
+                        else
+                        {
+                            CE_Database.core.characters[character_index].current_affection = character.max_affection;
                         }
                     }
                     else if (j.descrease_affection)
