@@ -502,18 +502,21 @@ public class CE_SaveLoad : MonoBehaviour
 
     }
 
-    //New save window behaviour.
+    //New save window behaviour. Only the bindings it disabled itself are enabled again, so the name form keeps them off.
+    private bool keysDisabled = false;
     void Update()
     {
         if (newSaveWindow.activeSelf && SaveWindow.activeSelf) //When the new save window is displayed, disables quicksaving/quickloading.
         {
             GetComponent<CE_KeyBindings>().enabled = false;
+            keysDisabled = true;
         }
         else
         {
-            if (!GetComponent<CE_KeyBindings>().enabled) //When the new save is no longer displayed, enables quicksaving/quickloading.
+            if (keysDisabled) //When the new save is no longer displayed, enables quicksaving/quickloading.
             {
                 GetComponent<CE_KeyBindings>().enabled = true;
+                keysDisabled = false;
             }
 
         }

@@ -100,9 +100,9 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Behaviours())
                 if (b.started && b.enabled && Live(b)) b.Call("Update");
             foreach (Coroutine c in routines.ToList())
-                if (!c.endOfFrame && frame >= c.notBeforeFrame && Time >= c.due - 1e-9) Resume(c);
+                if (!c.endOfFrame && frame >= c.notBeforeFrame && Time >= c.due - 1e-6) Resume(c);
             foreach (var i in invokes.ToList())
-                if (Time >= i.due - 1e-9)
+                if (Time >= i.due - 1e-6)
                 {
                     invokes.Remove(i);
                     MethodInfo m = i.owner.GetType().GetMethod(i.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
