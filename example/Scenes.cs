@@ -37,7 +37,10 @@ public static class Scenes
         Label(canvas, "Title", "Choice Engine example");
         Btn(canvas, "New game", mainMenu.newGame);
         Btn(canvas, "Load game", mainMenu.loadGame);
-        Btn(canvas, "Exit", exit.Exit);
+        GameObject exitWindow = Window(canvas, "Exit window", "Quit the game?", mainMenu.closeWindow);
+        Btn(canvas, "Exit", () => mainMenu.openWindow(exitWindow));
+        exit.ExitWindow = exitWindow;
+        Btn(exitWindow, "Quit", exit.Quit);
 
         GameObject loadWindow = Window(canvas, "Load window", "Load game", mainMenu.closeWindow);
         loadGame.loadGameWindow = loadWindow;
@@ -49,9 +52,6 @@ public static class Scenes
         loadGame.confirmationWindow = confirmation;
         loadGame.confirmationText = Label(confirmation, "Question", "").gameObject;
         loadGame.confirmationButton = Btn(confirmation, "Yes", null).gameObject;
-
-        exit.ExitWindow = Window(canvas, "Exit window", "Quit the game?", mainMenu.closeWindow);
-        Btn(exit.ExitWindow, "Quit", exit.Quit);
 
         fade.transition_obj = FadeImage(canvas);
     }
@@ -250,6 +250,7 @@ public static class Scenes
         Btn(escMenu, "Load", () => { toggle.open(escMenu); toggle.open(saveLoad.LoadWindow); saveLoad.gen(1); });
         Btn(escMenu, "Quick save", () => { toggle.open(escMenu); saveLoad.quickSave(); });
         Btn(escMenu, "Quick load", () => { toggle.open(escMenu); saveLoad.Load(); });
+        Btn(escMenu, "Backlog", () => { toggle.open(escMenu); backlog.showLog(); });
         Btn(escMenu, "Characters", () => { toggle.open(escMenu); toggle.open(charactersWindow); characters.spawn(); });
         Btn(escMenu, "Gallery", () => { toggle.open(escMenu); toggle.open(galleryWindow); gallery.spawn(); });
         Btn(escMenu, "Inventory", () => { toggle.open(escMenu); toggle.open(inventoryWindow); inventory.spawn(); });
