@@ -98,7 +98,7 @@ public class CE_Fade : MonoBehaviour
         {
             audio.volume -= fade_out_audio_speed;
 
-            yield return new WaitForSeconds(fade_out_audio_speed);
+            yield return new WaitForSeconds(fade_out_audio_delay);
         }
 
         if (transition == true)
