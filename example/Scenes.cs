@@ -10,20 +10,11 @@ public static class Scenes
     // ---- 0: main_menu ----
     public static void MainMenu()
     {
-        GameObject music = Obj("Music");
-        AudioSource source = music.AddComponent<AudioSource>();
-        source.clip = Sound("menu_theme");
-        source.loop = true;
-        source.Play();
+        GameObject music = Music("menu_theme");
         CE_Fade fade = music.AddComponent<CE_Fade>();
         fade.fadeInOnStart = true;
         fade.fadeSoundOnTransition = true;
         fade.fade_out_audio_delay = 0.05f;
-        CE_FadeSound fadeSound = music.AddComponent<CE_FadeSound>();
-        fadeSound.AudioSourceObject = music;
-        fadeSound.fadeOnStart = true;
-        fadeSound.delay = 0.05f;
-        fadeSound.speed = 0.05f;
 
         GameObject menu = Obj("Menu");
         CE_MainMenu mainMenu = menu.AddComponent<CE_MainMenu>();
@@ -59,16 +50,7 @@ public static class Scenes
     // ---- 2: credits ----
     public static void Credits()
     {
-        GameObject music = Obj("Music");
-        AudioSource source = music.AddComponent<AudioSource>();
-        source.clip = Sound("credits_theme");
-        source.loop = true;
-        source.Play();
-        CE_FadeSound fadeSound = music.AddComponent<CE_FadeSound>();
-        fadeSound.AudioSourceObject = music;
-        fadeSound.fadeOnStart = true;
-        fadeSound.delay = 0.05f;
-        fadeSound.speed = 0.05f;
+        GameObject music = Music("credits_theme");
 
         GameObject canvas = Obj("Canvas");
         GameObject lines = Obj("Credits", canvas);
@@ -295,6 +277,22 @@ public static class Scenes
         core.audio_transitions_fade_delay = 0.1f;
         core.audio_transitions_fade_speed = 0.05f;
         Story.Write(core, prefabs);
+    }
+
+    // Looping music that its CE_FadeSound fades in on start.
+    static GameObject Music(string clip)
+    {
+        GameObject music = Obj("Music");
+        AudioSource source = music.AddComponent<AudioSource>();
+        source.clip = Sound(clip);
+        source.loop = true;
+        source.Play();
+        CE_FadeSound fadeSound = music.AddComponent<CE_FadeSound>();
+        fadeSound.AudioSourceObject = music;
+        fadeSound.fadeOnStart = true;
+        fadeSound.delay = 0.05f;
+        fadeSound.speed = 0.05f;
+        return music;
     }
 
     // The full-screen image the fades draw with; transparent until a fade.

@@ -33,6 +33,7 @@ public class CE_SaveLoad : MonoBehaviour
     public float saveIconStayDelay = 1f;
     public int saveIconFadeCounter = 2;
     private bool saving = false;
+    private bool keysDisabled = false; //Only the key bindings this script disabled are enabled again, so the name form keeps them off.
 
     private void Start()
     {   //Loads the game state in a new scene.
@@ -502,8 +503,7 @@ public class CE_SaveLoad : MonoBehaviour
 
     }
 
-    //New save window behaviour. Only the bindings it disabled itself are enabled again, so the name form keeps them off.
-    private bool keysDisabled = false;
+    //New save window behaviour.
     void Update()
     {
         if (newSaveWindow.activeSelf && SaveWindow.activeSelf) //When the new save window is displayed, disables quicksaving/quickloading.
