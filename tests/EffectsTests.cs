@@ -81,7 +81,7 @@ public class EffectsTests : Play
         Assert.Contains("[balloon]", Do("wait 0.1"));
         Jump(7);
         Do("wait 0.1");
-        Assert.Equal(0, holder.childCount);
+        Assert.Empty(holder);
     }
 
     [Fact]
@@ -96,7 +96,7 @@ public class EffectsTests : Play
         Jump(1);
         Do("wait 0.1");
         Assert.Equal(300, ((RectTransform)Slot(0).transform).sizeDelta.x);
-        Assert.Equal(0, Slot(2).transform.childCount);
+        Assert.Empty(Slot(2).transform);
         Assert.False(Slot(2).gameObject.activeSelf);
     }
 

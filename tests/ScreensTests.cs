@@ -106,7 +106,7 @@ public class ScreensTests : Play
         Jump(3);
         Do("key t");
         Transform content = Core.GetComponent<CE_KeyBindings>().CEVisualizerObject.transform.GetChild(0);
-        Image[] nodes = content.Cast<Transform>().Where(t => t.childCount > 0).Select(t => t.GetComponent<Image>()).ToArray();
+        Image[] nodes = content.Cast<Transform>().Where(t => t.GetComponent<Image>().sprite.name == "node").Select(t => t.GetComponent<Image>()).ToArray();
         string[] labels = nodes.Select(n => n.name).ToArray();
         Assert.Equal(new[] { Dialogue(0).label, Dialogue(1).label, Dialogue(2).label }, labels.Take(3));
         Assert.Contains("Walk to the park", labels);

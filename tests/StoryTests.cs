@@ -49,7 +49,7 @@ public class StoryTests : Play
         Do("press Walk");
         Assert.Equal(4, Node);
         Assert.Contains("sound: click", screen);
-        Assert.All(Core.dialogue_option_spawn_points, p => Assert.Equal(0, p.childCount));
+        Assert.All(Core.dialogue_option_spawn_points, p => Assert.Empty(p));
         Assert.False(Core.options_area.transform.GetChild(0).gameObject.activeSelf);
     }
 

@@ -27,7 +27,7 @@ namespace UnityEngine
 
     public static class Engine
     {
-        public const double FrameTime = 0.02;
+        const double FrameTime = 0.02;
         static readonly List<(string name, Action build)> buildSettings = new List<(string, Action)>();
         static readonly List<GameObject> sceneRoots = new List<GameObject>();
         static readonly List<GameObject> keptRoots = new List<GameObject>();
@@ -38,8 +38,8 @@ namespace UnityEngine
         static readonly HashSet<string> keysDown = new HashSet<string>();
         static int building, frame, sceneRequest = -1;
 
-        public static double Time { get; private set; }
-        public static int ActiveScene { get; private set; } = -1;
+        internal static double Time { get; private set; }
+        internal static int ActiveScene { get; private set; } = -1;
         public static bool QuitRequested { get; internal set; }
 
         /// <summary>Adds a scene to the build settings; build creates its objects.</summary>

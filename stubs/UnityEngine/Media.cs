@@ -28,12 +28,11 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
         public Rect rect;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { texture = texture, rect = rect, name = "" };
+            return new Sprite { rect = rect, name = "" };
         }
     }
 

@@ -23,7 +23,7 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Engine.MarkForDestroy(o); }
 
-        public static void DontDestroyOnLoad(Object o) { Engine.Keep(o is Component c ? c.gameObject : (GameObject)o); }
+        public static void DontDestroyOnLoad(Object o) { Engine.Keep((GameObject)o); }
 
         public static GameObject Instantiate(GameObject original, Transform parent) { return Engine.Clone(original, parent, null); }
 
@@ -128,7 +128,6 @@ namespace UnityEngine
         public Quaternion rotation = Quaternion.identity;
 
         public Transform parent { get { return parentTransform; } }
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
         // World position: the parents' offsets added up (the stand-in has no rotation or scale of positions).
