@@ -132,12 +132,12 @@ public static class Game
         StringBuilder screen = new StringBuilder("== " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " ==\n");
         foreach (GameObject go in Shown())
         {
-            Image image = go.GetComponent<Image>();
+            string picture = Picture(go.GetComponent<Image>());
             int n = controls.FindIndex(c => c.gameObject == go) + 1;
             if (go.GetComponent<Button>() != null)
-                screen.Append("[" + n + "] " + Label(go.GetComponent<Button>()) + (Picture(image) != null ? " " + Picture(image) : "") + "\n");
-            else if (Picture(image) != null)
-                screen.Append(Picture(image) + "\n");
+                screen.Append("[" + n + "] " + Label(go.GetComponent<Button>()) + (picture != null ? " " + picture : "") + "\n");
+            else if (picture != null)
+                screen.Append(picture + "\n");
             if (go.GetComponent<InputField>() != null) screen.Append("[" + n + "] " + go.name + ": \"" + go.GetComponent<InputField>().text + "\"\n");
             if (go.GetComponent<Slider>() != null) screen.Append("[" + n + "] " + go.name + ": " + go.GetComponent<Slider>().value.ToString(CultureInfo.InvariantCulture) + "\n");
             Text text = go.GetComponent<Text>();

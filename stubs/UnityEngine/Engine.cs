@@ -105,8 +105,7 @@ namespace UnityEngine
                 if (Time >= i.due - 1e-6)
                 {
                     invokes.Remove(i);
-                    MethodInfo m = i.owner.GetType().GetMethod(i.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                    if (i.owner && m != null) Guard(() => m.Invoke(i.owner, null));
+                    if (i.owner) i.owner.Call(i.method);
                 }
             foreach (Coroutine c in routines.ToList())
                 if (c.endOfFrame) Resume(c);
@@ -184,11 +183,16 @@ namespace UnityEngine
 
         internal static void Reparent(Transform t, Transform parent)
         {
-            if (t.parentTransform is null) { sceneRoots.Remove(t.gameObject); keptRoots.Remove(t.gameObject); }
-            else t.parentTransform.children.Remove(t);
+            Detach(t);
             t.parentTransform = parent;
             if (parent is null) sceneRoots.Add(t.gameObject); else parent.children.Add(t);
             Awaken(t.gameObject);
+        }
+
+        static void Detach(Transform t)
+        {
+            if (t.parentTransform is null) { sceneRoots.Remove(t.gameObject); keptRoots.Remove(t.gameObject); }
+            else t.parentTransform.children.Remove(t);
         }
 
         internal static GameObject FindWithTag(string tag)
@@ -228,10 +232,8 @@ namespace UnityEngine
         {
             if (o is GameObject go && !go.destroyed)
             {
-                Transform t = go.transform;
-                if (t.parentTransform is null) { sceneRoots.Remove(go); keptRoots.Remove(go); }
-                else t.parentTransform.children.Remove(t);
-                MarkDestroyed(t);
+                Detach(go.transform);
+                MarkDestroyed(go.transform);
             }
             o.destroyed = true;
         }

@@ -111,7 +111,7 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(routine); }
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
 
-        // Awake, Start, Update and OnMouseDown are found by name, private or public.
+        // Awake, Start, Update, OnMouseDown and invoked methods are found by name, private or public.
         internal void Call(string method)
         {
             MethodInfo m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
