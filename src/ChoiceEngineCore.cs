@@ -615,8 +615,9 @@ public class ChoiceEngineCore : MonoBehaviour
         }
 
         bool spawnedOption = false;
-        // With print_text on, options spawn in genText after typing ends instead of here.
-        if (dialogue_option_spawn_points.Count > 0 && !print_text)
+        // With print_text on, options spawn in genText after typing ends instead of here, unless
+        // start is set, since the text is then put in at once and no typing runs.
+        if (dialogue_option_spawn_points.Count > 0 && (!print_text || start))
         {
             spawnedOption = spawnOptions(i, spawnedOption);
         }

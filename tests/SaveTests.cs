@@ -36,6 +36,16 @@ public class SaveTests : Play
     }
 
     [Fact]
+    public void ASaveOnANodeWithChoicesLoadsWithItsChoices()
+    {
+        Jump(3);
+        Do("wait 3", "key escape", "press Quick save", "key escape", "press Quick load", "wait 1");
+        Assert.Contains("[1] Walk to the park\n[2] Open the old library (needs the key)\n[3] Call Bob (needs Alice's trust)", screen);
+        Do("press Walk to the park");
+        Assert.Equal(4, Node);
+    }
+
+    [Fact]
     public void NewSavesAreNumberedWithAThumbnailShownOnTheirSlot()
     {
         NewSave("trip");
