@@ -79,6 +79,7 @@ public static class Story
         n.characters = new List<Sprite> { alice };
         d.Add(n);
         choice o = Choice(3, "Walk to the park", 4);
+        o.alterCustomVariable.Add(new alterCustomVariable { variableId = Courage, toSubtract = 2 });
         o.sound_on_click = true;
         o.sound = Sound("click", 0.2f);
         c.Add(o);

@@ -142,6 +142,27 @@ public class CE_Choices : MonoBehaviour
             nodeOnClick = randNodeGen(randNodes);
 
         }
+        // The choice's variable changes come after its checks and before the next node is generated.
+        foreach (alterCustomVariable j in ChoiceEngineCore.core.choice_options[choiceIndex].alterCustomVariable)
+        {
+            int id = findCustomVariableIndexById(j.variableId);
+            if (id != -1)
+            {
+                if (!j.setExactValue)
+                {
+                    CE_Database.core.custom_variables[id].value = CE_Database.core.custom_variables[id].value - j.toSubtract + j.toAdd;
+                }
+                else
+                {
+                    CE_Database.core.custom_variables[id].value = j.toSet;
+                }
+            }
+            else
+            {
+                Debug.Log("Invalid custom variable index.");
+            }
+        }
+
         // Choosing the node already shown adds nothing and does not regenerate it. nodes must hold
         // at least one entry here.
         if (ChoiceEngineCore.core.nodes[ChoiceEngineCore.core.nodes.Count - 1] != nodeOnClick)

@@ -54,6 +54,16 @@ public class StoryTests : Play
     }
 
     [Fact]
+    public void AChoiceAltersItsVariablesBeforeTheNextNodeIsGenerated()
+    {
+        ToFirstChoices();
+        Do("press Walk");
+        Assert.Equal(1, Db.custom_variables[Story.Courage].value);
+        Do("wait 3", "click", "wait 3", "click", "wait 3", "click", "wait 3", "press Climb");
+        Assert.Equal(11, Node);
+    }
+
+    [Fact]
     public void OptionsWaitForTheTypedText()
     {
         NewGame();
