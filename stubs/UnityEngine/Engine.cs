@@ -304,7 +304,7 @@ namespace UnityEngine
             int index = sceneRequest;
             sceneRequest = -1;
             foreach (GameObject root in sceneRoots.ToList()) DestroyNow(root);
-            routines.RemoveAll(c => !Live(c.owner));
+            DropInactiveRoutines();
             ActiveScene = index;
             building++;
             try { buildSettings[index].build(); }
