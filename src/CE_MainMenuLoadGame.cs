@@ -24,8 +24,8 @@ public class CE_MainMenuLoadGame : MonoBehaviour
 
         if (File.Exists(Application.persistentDataPath + "/" + filePath))
         {
-            BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(Application.persistentDataPath + "/" + filePath, FileMode.Open);
+            BinaryFormatter bf = new BinaryFormatter { Binder = new PlayerDataBinder() };
+            using FileStream file = File.Open(Application.persistentDataPath + "/" + filePath, FileMode.Open);
             PlayerData data = (PlayerData)bf.Deserialize(file);
             file.Close();
             scene_id = data.currentLevel;

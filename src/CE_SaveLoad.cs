@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections;
 using UnityEngine;
@@ -42,8 +43,8 @@ public class CE_SaveLoad : MonoBehaviour
             bool gen = false;
             if (File.Exists(Application.persistentDataPath + "/" + PlayerPrefs.GetString("loadPath")))
             {
-                BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(Application.persistentDataPath + "/" + PlayerPrefs.GetString("loadPath"), FileMode.Open);
+                BinaryFormatter bf = new BinaryFormatter { Binder = new PlayerDataBinder() };
+                using FileStream file = File.Open(Application.persistentDataPath + "/" + PlayerPrefs.GetString("loadPath"), FileMode.Open);
                 PlayerData data = (PlayerData)bf.Deserialize(file);
                 file.Close();
 
@@ -80,14 +81,15 @@ public class CE_SaveLoad : MonoBehaviour
         savename = "/" + savename;
         if (File.Exists(Application.persistentDataPath + savename))
         {
-            BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(Application.persistentDataPath + savename, FileMode.Open);
+            BinaryFormatter bf = new BinaryFormatter { Binder = new PlayerDataBinder() };
+            using FileStream file = File.Open(Application.persistentDataPath + savename, FileMode.Open);
             PlayerData data = (PlayerData)bf.Deserialize(file);
             file.Close();
             if (data.currentLevel != SceneManager.GetActiveScene().buildIndex)
             {
                 PlayerPrefs.SetString("loadPath", savename); //If the save file is not in the current scene of the project, the game will load it.
                 SceneManager.LoadScene(data.currentLevel);
+                return;
             }
             ChoiceEngineCore.core.sTextCoroutine();
             ChoiceEngineCore.core.NameCheck();
@@ -278,12 +280,13 @@ public class CE_SaveLoad : MonoBehaviour
             if(saveCoroutine != null)
             {
                 StopCoroutine(saveCoroutine);
+                saving = false;
             }
             saveCoroutine = StartCoroutine(saveAnimation());
         }
 
         BinaryFormatter bf = new BinaryFormatter(); //Saves the neccesary parameters to assemble the game state later.
-        FileStream file = File.Create(Application.persistentDataPath + "/" + filename);
+        using FileStream file = File.Create(Application.persistentDataPath + "/" + filename);
         PlayerData data = new PlayerData();
 
         data.nodes = ChoiceEngineCore.core.nodes;
@@ -496,6 +499,7 @@ public class CE_SaveLoad : MonoBehaviour
         camera.targetTexture = null;
         Destroy(rt);
         byte[] bytes = texture.EncodeToPNG();
+        Destroy(texture);
         string filename = Application.persistentDataPath + "/temp.png";
         File.WriteAllBytes(filename, bytes);
 
@@ -530,4 +534,14 @@ class PlayerData  //State parameters.
     public List<int> affection { get; set; }
     public List<bool> items { get; set; }
     public List<int> variables { get; set; }
+}
+class PlayerDataBinder : SerializationBinder //A save file may hold only the state parameters.
+{
+    public override System.Type BindToType(string assemblyName, string typeName)
+    {
+        System.Type type = System.Type.GetType(typeName + ", " + assemblyName);
+        if (type != typeof(PlayerData) && type != typeof(List<int>) && type != typeof(List<bool>))
+            throw new SerializationException("Unexpected type in save file: " + typeName);
+        return type;
+    }
 }

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -101,6 +103,22 @@ public class SaveTests : Play
         Assert.Contains("[save_icon]", screen);
         Do("wait 3");
         Assert.DoesNotContain("[save_icon]", screen);
+        Do("key escape", "press Quick save", "wait 0.5", "key escape", "press Quick save", "wait 0.5");
+        Assert.Contains("[save_icon]", screen);
+        Do("wait 3");
+        Assert.DoesNotContain("[save_icon]", screen);
+    }
+
+    [Fact]
+    public void ASaveFileHoldingAnotherTypeIsRefusedBeforeItIsBuilt()
+    {
+        using (FileStream file = System.IO.File.Create(File("playerData.dat")))
+            new BinaryFormatter().Serialize(file, new List<string> { "not a save" });
+        string output = Output(() => Do("key escape", "press Quick load"));
+        Assert.Contains("SerializationException: Unexpected type in save file", output);
+        Do("key escape", "press Main menu", "wait 2", "press Load game");
+        output = Output(() => Do("press playerData", "press Yes"));
+        Assert.Contains("SerializationException: Unexpected type in save file", output);
     }
 
     [Fact]
