@@ -17,6 +17,7 @@ public class CE_Visualizer : MonoBehaviour
     List<int> tr = new List<int>();
     List<int> incList = new List<int>();
     List<int> incList2 = new List<int>();
+    List<int> path = new List<int>(); //Nodes on the branch being drawn, so a choice back to one of them is not followed again.
 
     public void open() {
         tr.Clear();
@@ -31,6 +32,7 @@ public class CE_Visualizer : MonoBehaviour
         foreach(Transform item in transform.GetChild(0)) {
             Destroy(item.gameObject);
         }
+        transform.GetChild(0).DetachChildren(); //So the old nodes are no longer counted when fitting the content.
     }
 
     void fitContent() {
@@ -56,6 +58,7 @@ public class CE_Visualizer : MonoBehaviour
 
     void gen(int node, bool hadPrevNode, GameObject prevObj, int x, int y) {
         tr.Add(node);
+        path.Add(node);
         int prefab_pos = 0;
         for(int i=0; i<ChoiceEngineCore.core.dialogue_prefs.Count;i++) {
             if(ChoiceEngineCore.core.dialogue_prefs[i].node == node) {
@@ -88,7 +91,8 @@ public class CE_Visualizer : MonoBehaviour
                 //Draws a line from the previous node (prevObj) to the current node 
                 DrawLine(line, choice_gen_prefab);
                 y-= padding_y;
-                gen(ChoiceEngineCore.core.choice_options[i].next_node, true, choice_gen_prefab, start_x, y);
+                if(!path.Contains(ChoiceEngineCore.core.choice_options[i].next_node))
+                    gen(ChoiceEngineCore.core.choice_options[i].next_node, true, choice_gen_prefab, start_x, y);
                 count++;
             }
             start_x = padding_x * count + x;
@@ -113,6 +117,7 @@ public class CE_Visualizer : MonoBehaviour
                 DrawLine(line, loop);
             }
         }
+        path.RemoveAt(path.Count - 1);
     }
 
     GameObject spawn(int x, int y, string label,int c_node) {

@@ -114,6 +114,9 @@ public class ScreensTests : Play
         Assert.Equal(new[] { Dialogue(3).label, "Walk to the park", "Open the old library (needs the key)", "Call Bob (needs Alice's trust)" },
             nodes.Where(n => n.color.g == 1 && n.color.r == 0).Select(n => n.name));
         Assert.Equal(-300, nodes[1].transform.localPosition.y);
+        Core.choice_options.Add(new choice { node = 4, label = "Back to the square", next_node = 3 });
+        Do("key t", "key t");
+        Assert.Contains("Back to the square", content.Cast<Transform>().Select(t => t.name));
     }
 
     [Fact]

@@ -151,6 +151,8 @@ namespace UnityEngine
             parentTransform.children.Insert(index, this);
         }
 
+        public void DetachChildren() { foreach (Transform child in new List<Transform>(children)) Engine.Reparent(child, null); }
+
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
     }
 
