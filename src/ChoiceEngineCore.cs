@@ -169,17 +169,17 @@ public class ChoiceEngineCore : MonoBehaviour
                 if (print_text)
                 {
                     // Auto-advance is switched off on nodes that must wait for the player: level
-                    // loads, nodes that own choice options, and name requests. switchAuto toggles,
-                    // so this relies on auto being true here.
+                    // loads, name requests, and nodes that own choice options. switchAuto toggles,
+                    // so each check runs only while auto is still on.
                     if (auto)
                     {
-                        if (dialogue_prefs[a].loadLevelOnClick)
+                        if (dialogue_prefs[a].loadLevelOnClick || dialogue_prefs[a].requestPlayerName)
                         {
                             switchAuto();
                         }
-                        for (int other = 0; other < choice_options.Count; other++)
+                        for (int other = 0; auto && other < choice_options.Count; other++)
                         {
-                            if (dialogue_prefs[a].node == choice_options[other].node || dialogue_prefs[a].requestPlayerName)
+                            if (dialogue_prefs[a].node == choice_options[other].node)
                             {
                                 switchAuto();
                                 break;
@@ -432,6 +432,13 @@ public class ChoiceEngineCore : MonoBehaviour
                     }
                     else
                     {
+                        // A running fade is stopped, or it would swap its clip back in later. The
+                        // fade-in of a level start is kept.
+                        if (!start)
+                        {
+                            sCoroutine();
+                            audio1.volume = soundVolume;
+                        }
                         audio1.Stop();
                         audio1.clip = dialogue_prefs[a].sound;
                         audio1.loop = true;
@@ -717,9 +724,13 @@ public class ChoiceEngineCore : MonoBehaviour
     {
         if (skip && !dialogue_prefs[j].loadLevelOnClick)
         {
-            for (int i = 0; i < choice_options.Count; i++)
+            if (dialogue_prefs[j].requestPlayerName)
             {
-                if (dialogue_prefs[j].node == choice_options[i].node || dialogue_prefs[j].requestPlayerName)
+                switchSkip();
+            }
+            for (int i = 0; skip && i < choice_options.Count; i++)
+            {
+                if (dialogue_prefs[j].node == choice_options[i].node)
                 {
                     switchSkip();
                     break;

@@ -149,5 +149,11 @@ public class EffectsTests : Play
         Jump(20);
         Assert.Equal("morning_theme", sources[0].clip.name);
         Assert.True(sources[0].isPlaying);
+        Jump(4);
+        Do("wait 1");
+        Jump(20);
+        Do("wait 5");
+        Assert.Equal("morning_theme", sources[0].clip.name);
+        Assert.Equal(1f, sources[0].volume);
     }
 }

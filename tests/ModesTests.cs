@@ -42,6 +42,10 @@ public class ModesTests : Play
             Jump(node);
             Assert.False(Core.auto);
         }
+        Core.choice_options.Add(new choice { node = 13, label = "Stay", next_node = 13 });
+        Core.auto = true;
+        Jump(13);
+        Assert.False(Core.auto);
     }
 
     [Fact]
